@@ -22,6 +22,10 @@ namespace RALDAREN.Scripting
 		{
 			_code = (int)code;
 		}
+		public ScriptException(ScriptExceptionCode code, string message) : base(message)
+		{
+			_code = (int)code;
+		}
 		public ScriptException(ScriptExceptionCode code, string message, Exception innerException) : base(message, innerException)
 		{
 			_code = (int)code;

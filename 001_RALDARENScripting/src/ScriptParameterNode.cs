@@ -14,7 +14,7 @@ namespace RALDAREN.Scripting
         { _name = name; _description = description; _type = type; _is_ret_val = false; }
 
         internal ScriptParameterNode(ScriptConfig owner, ScriptParameterType type, string name, string description, bool is_ret_val)
-          : base(owner, is_ret_val ? ScriptNodeType.RetVal : ScriptNodeType.Parameter)
+          : base(owner, is_ret_val ? ScriptNodeType.Return : ScriptNodeType.Parameter)
         { _name = name; _description = description; _type = type; _is_ret_val = is_ret_val; }
 
         public override string Name { get { return _name; } }

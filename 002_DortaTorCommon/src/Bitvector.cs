@@ -1423,7 +1423,7 @@ namespace DortaTor.Common
         }
         string IConvertible.ToString(IFormatProvider provider) 
         {
-            return (Convert.ToString(this, provider));
+            return (ToString());
         }
         object IConvertible.ToType(Type conversionType, IFormatProvider provider) 
         {
@@ -1486,7 +1486,7 @@ namespace DortaTor.Common
         /// <returns>A string representation of the BitVector as a string.</returns>
         public string ToString(string format, IFormatProvider formatProvider) 
         {
-            ICustomFormatter formatter = formatProvider.GetFormat(typeof(ICustomFormatter)) as ICustomFormatter;
+            ICustomFormatter formatter = (formatProvider == null ? null : formatProvider.GetFormat(typeof(ICustomFormatter)) as ICustomFormatter);
             if (formatter != null) 
             {
                 return (formatter.Format(format, this, null));

@@ -1,0 +1,48 @@
+using System;
+using RALDAREN.Scripting.Expression;
+using RALDAREN.Scripting.Python;
+using Xunit;
+
+namespace RALDAREN.Scripting.Tests
+{
+    public class ExpressionEvaluatorTests
+    {
+        [Fact]
+        public void EvaluatesWithVariablesAndRegisteredMethods()
+        {
+            ExpressionEvaluator evaluator = new ExpressionEvaluator();
+            evaluator.Variables.Add(" gain ", 4);
+            evaluator.Methods.Add("max", new Func<double, double, double>(Math.Max));
+
+            Assert.Equal(14, evaluator.Evaluate("2 + 3 * 4"));
+            Assert.Equal(20, evaluator.Evaluate("(2 + 3) * 4"));
+            Assert.Equal(64, evaluator.Evaluate("2^3^2"));
+            Assert.Equal(7, evaluator.Evaluate("5 - -2"));
+            Assert.Equal(-0.5, evaluator.Evaluate("1 / -2"));
+            Assert.Equal(17, evaluator.Evaluate("gain * 3 + max(2, 5)"));
+        }
+
+        [Fact]
+        public void BadInputGivesExpressionException()
+        {
+            ExpressionEvaluator evaluator = new ExpressionEvaluator();
+            evaluator.Variables.Add("x", 1);
+
+            Assert.Throws<ExpressionException>(() => evaluator.Evaluate("y + 1"));
+            Assert.Throws<ExpressionException>(() => evaluator.Evaluate("2 +"));
+            Assert.Throws<ExpressionException>(() => evaluator.Variables.Add("x", 2));
+            Assert.Throws<ExpressionException>(() => evaluator.Variables.Add("2x", 2));
+            evaluator.Methods.Add("f", new Func<double, double>(Math.Abs));
+            Assert.Throws<ExpressionException>(() => evaluator.Methods.Add("f", new Func<double, double>(Math.Abs)));
+        }
+
+        [Fact]
+        public void ParameterProviderAttributeParsesNamesAndTypes()
+        {
+            PythonParameterProviderAttribute attribute = new PythonParameterProviderAttribute("address : int,values: byte[] , label :string");
+
+            Assert.Equal(new[] { "address", "values", "label" }, attribute.Names);
+            Assert.Equal(new[] { "int", "byte[]", "string" }, attribute.Types);
+        }
+    }
+}
