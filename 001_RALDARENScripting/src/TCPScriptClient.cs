@@ -32,7 +32,7 @@ namespace RALDAREN.Scripting
             NetworkStream ns = _client.GetStream();
             System.IO.StreamReader reader = new StreamReader(ns, StringEncoding);
             System.IO.StreamWriter writer = new StreamWriter(ns, StringEncoding);
-            writer.WriteLine(command);
+            writer.Write(command + "\r\n");
             writer.Flush();
             ret_val = reader.ReadLine();
             reader.Close(); writer.Close(); ns.Close();
