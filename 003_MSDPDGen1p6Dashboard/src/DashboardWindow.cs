@@ -2283,9 +2283,9 @@ namespace MSDPDGen1p6Dashboard
                 {
                     DependencyObject depObj = (DependencyObject)child;
 
-                    if (Validation.GetHasError(depObj))
+                    if (System.Windows.Controls.Validation.GetHasError(depObj))
                     {
-                        return Validation.GetErrors(depObj)[0];
+                        return System.Windows.Controls.Validation.GetErrors(depObj)[0];
                     }
                     else
                     {
