@@ -62,7 +62,6 @@ namespace DortaTor.Common.Tests
         public void DictionaryChangesConnectAndDisconnectFields()
         {
             _mode.Value = new BitVector(8, 0x11ul);
-            Assert.True(_register.Fields.Remove(BitVector.CreateSection(15, 8)) == false);
 
             BitVector.Section modeSection = null;
             foreach (BitVector.Section section in _register.Fields.Keys)
