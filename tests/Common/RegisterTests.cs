@@ -12,12 +12,13 @@ namespace DortaTor.Common.Tests
         private readonly PhysicalRegister _register = new PhysicalRegister("CTRL", "Control register", 16, 0x1A);
         private readonly LogicalRegister _gain = new LogicalRegister("Gain", "", 4);
         private readonly LogicalRegister _mode = new LogicalRegister("Mode", "", 8);
+        private readonly BitVector.Section _modeSection = BitVector.CreateSection(15, 8);
         private int _changes;
 
         public RegisterTests()
         {
             _register.Fields.Add(BitVector.CreateSection(3, 0), _gain);
-            _register.Fields.Add(BitVector.CreateSection(15, 8), _mode);
+            _register.Fields.Add(_modeSection, _mode);
             _register.ValueChanged += (sender, e) => _changes++;
         }
         #endregion
@@ -62,21 +63,12 @@ namespace DortaTor.Common.Tests
         public void DictionaryChangesConnectAndDisconnectFields()
         {
             _mode.Value = new BitVector(8, 0x11ul);
-
-            BitVector.Section modeSection = null;
-            foreach (BitVector.Section section in _register.Fields.Keys)
-            {
-                if (section.Low == 8)
-                {
-                    modeSection = section;
-                }
-            }
-            Assert.True(_register.Fields.Remove(modeSection));
+            Assert.True(_register.Fields.Remove(_modeSection));
             _mode.Value = new BitVector(8, 0x22ul);
             Assert.Equal("1100", _register.Value.ToString(16));
 
             LogicalRegister replacement = new LogicalRegister("Mode2", "", 8);
-            _register.Fields[modeSection] = replacement;
+            _register.Fields[_modeSection] = replacement;
             replacement.Value = new BitVector(8, 0x33ul);
             Assert.Equal("3300", _register.Value.ToString(16));
 

@@ -241,14 +241,25 @@ namespace RALDAREN.Scripting.Tests
     /// </summary>
     public class PyFloatValue : IPyConvertible
     {
+        #region IPyConvertible Members
         private double _value;
 
-        public PyFloatValue(double value) { _value = value; }
+        public PyFloatValue(double value)
+        {
+            _value = value;
+        }
 
         public int TupleLength { get { return 1; } }
 
-        public PyTuple ToPyTuple(PythonInterpreter interpreter) { return interpreter.CreatePyTuple(interpreter.CreatePyFloat(_value)); }
+        public PyTuple ToPyTuple(PythonInterpreter interpreter)
+        {
+            return interpreter.CreatePyTuple(interpreter.CreatePyFloat(_value));
+        }
 
-        public void FromPyTuple(PythonInterpreter interpreter, PyTuple py_tuple) { _value = ((PyFloat)py_tuple[0]).ToDouble(); }
+        public void FromPyTuple(PythonInterpreter interpreter, PyTuple py_tuple)
+        {
+            _value = ((PyFloat)py_tuple[0]).ToDouble();
+        }
+        #endregion
     }
 }
