@@ -1,16 +1,32 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
 using RALDAREN.Scripting.Python;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 namespace RALDAREN.Scripting.Tests
 {
     [CollectionDefinition("Python", DisableParallelization = true)]
     public class PythonCollection
     {
+    }
+
+    /// <summary>
+    /// Runs the cases by name with ADIthon's last. Listing the interpreters loads ADIthon's array
+    /// helper first, and its NumPy import would hide a call of another build's helper that lands
+    /// in that copy.
+    /// </summary>
+    public class AdithonLastOrderer : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+        {
+            return testCases.OrderBy(c => c.DisplayName.Contains("ADIthon")).ThenBy(c => c.DisplayName, StringComparer.Ordinal);
+        }
     }
 
     /// <summary>
@@ -42,6 +58,7 @@ namespace RALDAREN.Scripting.Tests
     /// here point the interpreters at.
     /// </summary>
     [Collection("Python")]
+    [TestCaseOrderer("RALDAREN.Scripting.Tests.AdithonLastOrderer", "Tests")]
     public class PythonTests
     {
         #region Helpers
@@ -179,10 +196,13 @@ namespace RALDAREN.Scripting.Tests
             python.Close();
         }
 
-        [Fact]
-        public void ArraysRoundTripThroughNumPy()
+        [Theory]
+        [InlineData("Python 2.4")]
+        [InlineData("Python 2.6")]
+        [InlineData("ADIthon 2.6")]
+        public void ArraysRoundTripThroughNumPy(string build)
         {
-            PythonInterpreter python = Start("ADIthon 2.6");
+            PythonInterpreter python = Start(build);
             CheckArray(python.CreatePyArray('a', 'b', 'Z'), new[] { 'a', 'b', 'Z' });
             CheckArray(python.CreatePyArray(0.5, -1e300), new[] { 0.5, -1e300 });
             CheckArray(python.CreatePyArray(1.5f, -2f), new[] { 1.5f, -2f });
@@ -192,7 +212,7 @@ namespace RALDAREN.Scripting.Tests
             CheckArray(python.CreatePyArray(uint.MaxValue, 1u), new[] { uint.MaxValue, 1u });
             CheckArray(python.CreatePyArray((ushort)65535, (ushort)2), new[] { (ushort)65535, (ushort)2 });
 
-            PyModule module = python.ImportPyModule(WriteModule("signals", "import numpy\n\ndef ramp(n):\n    return numpy.arange(n) * 0.5\n\ndef counts():\n    return numpy.array([4, -2], dtype=numpy.int32)\n\ndef total(a):\n    return float(a.sum())\n"));
+            PyModule module = python.ImportPyModule(WriteModule("signals" + build.Replace(" ", "").Replace(".", ""), "import numpy\n\ndef ramp(n):\n    return numpy.arange(n) * 0.5\n\ndef counts():\n    return numpy.array([4, -2], dtype=numpy.int32)\n\ndef total(a):\n    return float(a.sum())\n"));
             CheckArray((PyArray)module.GetMethod("ramp").Invoke(python.CreatePyTuple(python.CreatePyInt(3)))[0], new[] { 0.0, 0.5, 1.0 });
             CheckArray((PyArray)module.GetMethod("counts").Invoke()[0], new[] { 4, -2 });
             PyTuple sum = module.GetMethod("total").Invoke(python.CreatePyTuple(python.CreatePyArray((ushort)1, (ushort)2, (ushort)3)));
