@@ -11,6 +11,8 @@
 #include <Python.h>
 #undef Py_SetPythonHome
 #include <dlfcn.h>
+#include <pthread.h>
+#include <stdlib.h>
 #include <string.h>
 
 /*
@@ -57,9 +59,56 @@ void Py_SetPythonHome(const char *home)
     (void)home;
 }
 
+/*
+ * The wrappers also release objects on the host's finalizer thread, which Python 2 let pass but
+ * Python 3 does not: a release there while another thread runs Python brings the process down. A
+ * release from any thread but the one that last asked for str() waits in a list, which that
+ * thread empties on its next str().
+ */
+static pthread_t _python_thread;
+static pthread_mutex_t _pending_lock = PTHREAD_MUTEX_INITIALIZER;
+static PyObject **_pending;
+static size_t _pending_count, _pending_size;
+
+void Py_DecRef(PyObject *o)
+{
+    if (o != NULL && pthread_equal(pthread_self(), _python_thread))
+    {
+        Py_DECREF(o);
+    }
+    else if (o != NULL)
+    {
+        pthread_mutex_lock(&_pending_lock);
+        if (_pending_count == _pending_size)
+        {
+            _pending_size = _pending_size * 2 + 64;
+            _pending = realloc(_pending, _pending_size * sizeof(PyObject *));
+        }
+        _pending[_pending_count++] = o;
+        pthread_mutex_unlock(&_pending_lock);
+    }
+}
+
+static void _ReleasePending(void)
+{
+    _python_thread = pthread_self();
+    pthread_mutex_lock(&_pending_lock);
+    PyObject **pending = _pending;
+    size_t count = _pending_count;
+    _pending = NULL;
+    _pending_count = _pending_size = 0;
+    pthread_mutex_unlock(&_pending_lock);
+    for (size_t i = 0; i < count; i++)
+    {
+        Py_DECREF(pending[i]);
+    }
+    free(pending);
+}
+
 /* str() of a built-in type reads "<type 'name'>" as in Python 2; the wrappers dispatch on it. */
 PyObject *PyObject_Str(PyObject *o)
 {
+    _ReleasePending();
     if (PyType_Check(o) && !PyType_HasFeature((PyTypeObject *)o, Py_TPFLAGS_HEAPTYPE))
     {
         return PyUnicode_FromFormat("<type '%s'>", ((PyTypeObject *)o)->tp_name);
