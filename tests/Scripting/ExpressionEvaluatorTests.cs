@@ -12,6 +12,8 @@ namespace RALDAREN.Scripting.Tests
         {
             ExpressionEvaluator evaluator = new ExpressionEvaluator();
             evaluator.Variables.Add(" gain ", 4);
+            evaluator.Variables.Add("fs", 245.76);
+            evaluator.Variables.Add("x", 1);
             evaluator.Methods.Add("max", new Func<double, double, double>(Math.Max));
 
             Assert.Equal(14, evaluator.Evaluate("2 + 3 * 4"));
@@ -20,6 +22,19 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal(7, evaluator.Evaluate("5 - -2"));
             Assert.Equal(-0.5, evaluator.Evaluate("1 / -2"));
             Assert.Equal(17, evaluator.Evaluate("gain * 3 + max(2, 5)"));
+            Assert.Equal(2, evaluator.Evaluate("max(x, 2)"));
+
+            // A binary + or - is not taken for the sign of the number after it.
+            Assert.Equal(3, evaluator.Evaluate("1+8/4"));
+            Assert.Equal(3, evaluator.Evaluate("1 +8/4"));
+            Assert.Equal(26, evaluator.Evaluate("2*3+4*5"));
+            Assert.Equal(-1, evaluator.Evaluate("3-2^2"));
+            Assert.Equal(62.44, evaluator.Evaluate("1 + fs/4"), 10);
+            Assert.Equal(3, evaluator.Evaluate("10-4-3"));
+            Assert.Equal(2, evaluator.Evaluate("-3+5"));
+            Assert.Equal(-6, evaluator.Evaluate("2*-3"));
+            Assert.Equal(6, evaluator.Evaluate("3*+2"));
+            Assert.Equal(1.002, evaluator.Evaluate("1e-3*2+1"), 10);
         }
 
         [Fact]

@@ -22,9 +22,11 @@ namespace RALDAREN.Scripting.Expression
 
 			// Group 1 takes a whole number: an optional sign, digits with an optional separator
 			// and fraction, or a separator followed by digits, then an optional exponent, such as
-			// "-3", "2.5", ".5" or "1e-3". In the binary patterns below this puts the left operand
-			// in group 1, the operator in group 2 and the right operand in group 3.
-			_num = @"((?:(?:[-+]?\d+\" + _dec + @"?\d*)|(?:[-+]?\" + _dec + @"{1}\d+))(?:[Ee]+[-+]*\d+)?)";
+			// "-3", "2.5", ".5" or "1e-3". The sign is taken only where it cannot be an operator,
+			// that is not after a digit, separator or ")" and spaces, so "1+8/4" keeps its "+".
+			// In the binary patterns below this puts the left operand in group 1, the operator in
+			// group 2 and the right operand in group 3.
+			_num = @"((?:(?:(?:(?<![\d\" + _dec + @")]\s*)[-+])?\d+\" + _dec + @"?\d*)|(?:(?:(?<![\d\" + _dec + @")]\s*)[-+])?\" + _dec + @"{1}\d+))(?:[Ee]+[-+]*\d+)?)";
 			_var = @"^\s*[a-zA-Z_]+\w*\s*$";
 
 			_re_var = new Regex(_var);
@@ -165,7 +167,7 @@ namespace RALDAREN.Scripting.Expression
 		#region Private Statics
 		/// <summary>
 		/// Joins the names with "|" into one alternation, in the dictionary's enumeration order,
-		/// and matches without regard to case.
+		/// and matches whole names only without regard to case, so "x" is not replaced in "max".
 		/// </summary>
 		private static Regex _GetVariables(IDictionary dict)
 		{
@@ -174,7 +176,7 @@ namespace RALDAREN.Scripting.Expression
 				variables += name + @"|";
 			variables = variables.TrimEnd(new char[]{'|'});
 
-			return new Regex(@"\s*(" + variables + @")\s*", RegexOptions.IgnoreCase);
+			return new Regex(@"\b(" + variables + @")\b", RegexOptions.IgnoreCase);
 		}
 
 		/// <summary>
