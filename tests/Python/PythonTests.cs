@@ -17,9 +17,10 @@ namespace RALDAREN.Scripting.Tests
     }
 
     /// <summary>
-    /// Runs the cases by name with ADIthon's last. Listing the interpreters loads ADIthon's array
-    /// helper first, and its NumPy import would hide a call of another build's helper that lands
-    /// in that copy.
+    /// Runs the cases in the order of their names, ADIthon's last, so that the array cases of the
+    /// other builds come first. Listing the interpreters loads ADIthon's array helper first, and
+    /// once ADIthon has imported NumPy it would hide a call of another build's helper that lands in
+    /// ADIthon's copy.
     /// </summary>
     public class AdithonLastOrderer : ITestCaseOrderer
     {
