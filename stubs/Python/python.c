@@ -72,9 +72,9 @@ static size_t _pending_count, _pending_size;
 
 void Py_DecRef(PyObject *o)
 {
-    if (o != NULL && pthread_equal(pthread_self(), _python_thread))
+    if (pthread_equal(pthread_self(), _python_thread))
     {
-        Py_DECREF(o);
+        Py_XDECREF(o);
     }
     else if (o != NULL)
     {
