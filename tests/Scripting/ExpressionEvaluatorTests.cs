@@ -35,6 +35,19 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal(-6, evaluator.Evaluate("2*-3"));
             Assert.Equal(6, evaluator.Evaluate("3*+2"));
             Assert.Equal(1.002, evaluator.Evaluate("1e-3*2+1"), 10);
+
+            // An operand next to a tighter operator waits for it, and one level reduces left to right.
+            Assert.Equal(65.44, evaluator.Evaluate("fs/4 + 2*(3-1)"), 10);
+            Assert.Equal(15, evaluator.Evaluate("1 + 2*(3+4)"));
+            Assert.Equal(9, evaluator.Evaluate("1 + 2*max(3,4)"));
+            Assert.Equal(7, evaluator.Evaluate("max(1,2)*3 + 1"));
+            Assert.Equal(-5, evaluator.Evaluate("max(1,2)*-3+1"));
+            Assert.Equal(12, evaluator.Evaluate("max(1,2)^2*3"));
+            Assert.Equal(18, evaluator.Evaluate("2*3^(1+1)"));
+            Assert.Equal(1, evaluator.Evaluate("10-4-3-2"));
+            Assert.Equal(-8, evaluator.Evaluate("1 - 2 - 3 - 4"));
+            Assert.Equal(1, evaluator.Evaluate("100/10/5/2"));
+            Assert.Equal(64, evaluator.Evaluate("2^1^3^2"));
         }
 
         [Fact]

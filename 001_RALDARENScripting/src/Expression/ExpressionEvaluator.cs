@@ -31,9 +31,13 @@ namespace RALDAREN.Scripting.Expression
 
 			_re_var = new Regex(_var);
 
-			_re_add_sub = new Regex(_num + @"\s*([-+])\s*" + _num);
-			_re_mul_div = new Regex(_num + @"\s*([/*])\s*" + _num);
-			_re_power = new Regex(_num + @"\s*(\^)\s*" + _num);
+			// Each binary pattern reduces a pair only where no operator binding at least as tightly stands
+			// before it and none that binds tighter stands after it, a sign allowed between, so
+			// "1+2*(3+4)" waits for the parenthesis and "10-4-3" goes left to right. A match never
+			// begins or ends inside a number or a name.
+			_re_add_sub = new Regex(@"(?<![-+*/^]\s*|[\w\" + _dec + @"])" + _num + @"\s*([-+])\s*" + _num + @"(?!\s*[*/^]|[\w\" + _dec + @"])");
+			_re_mul_div = new Regex(@"(?<![*/^]\s*[-+]?\s*|[\w\" + _dec + @"])" + _num + @"\s*([/*])\s*" + _num + @"(?!\s*\^|[\w\" + _dec + @"])");
+			_re_power = new Regex(@"(?<!\^\s*[-+]?\s*|[\w\" + _dec + @"])" + _num + @"\s*(\^)\s*" + _num);
 			// "3*+2" becomes "3*2", and below "5--2" becomes "5+2", so at most one sign remains in
 			// front of each number.
 			_re_plus = new Regex(@"([-+/*^])\s*\+");
