@@ -31,8 +31,8 @@ namespace RALDAREN.Scripting.Expression
 
 			_re_var = new Regex(_var);
 
-			// Each binary pattern reduces a pair only where no operator binding at least as tightly stands
-			// before it and none that binds tighter stands after it, a sign allowed between, so
+			// Each binary pattern reduces a pair only where no operator binding at least as tightly
+			// stands before it and none binding tighter stands after it, a sign allowed between, so
 			// "1+2*(3+4)" waits for the parenthesis and "10-4-3" goes left to right. A match never
 			// begins or ends inside a number or a name.
 			_re_add_sub = new Regex(@"(?<![-+*/^]\s*|[\w\" + _dec + @"])" + _num + @"\s*([-+])\s*" + _num + @"(?!\s*[*/^]|[\w\" + _dec + @"])");
