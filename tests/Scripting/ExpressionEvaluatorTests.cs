@@ -14,6 +14,7 @@ namespace RALDAREN.Scripting.Tests
             evaluator.Variables.Add(" gain ", 4);
             evaluator.Variables.Add("fs", 245.76);
             evaluator.Variables.Add("x", 1);
+            evaluator.Variables.Add("neg", -2);
             evaluator.Methods.Add("max", new Func<double, double, double>(Math.Max));
 
             Assert.Equal(14, evaluator.Evaluate("2 + 3 * 4"));
@@ -48,6 +49,10 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal(-8, evaluator.Evaluate("1 - 2 - 3 - 4"));
             Assert.Equal(1, evaluator.Evaluate("100/10/5/2"));
             Assert.Equal(64, evaluator.Evaluate("2^1^3^2"));
+
+            // A negative base after a minus keeps its sign until the power is taken.
+            Assert.Equal(-3, evaluator.Evaluate("1-(-2)^2"));
+            Assert.Equal(-3, evaluator.Evaluate("1 - neg^2"));
         }
 
         [Fact]

@@ -39,9 +39,10 @@ namespace RALDAREN.Scripting.Expression
 			_re_mul_div = new Regex(@"(?<![*/^]\s*[-+]?\s*|[\w\" + _dec + @"])" + _num + @"\s*([/*])\s*" + _num + @"(?!\s*\^|[\w\" + _dec + @"])");
 			_re_power = new Regex(@"(?<!\^\s*[-+]?\s*|[\w\" + _dec + @"])" + _num + @"\s*(\^)\s*" + _num);
 			// "3*+2" becomes "3*2", and below "5--2" becomes "5+2", so at most one sign remains in
-			// front of each number.
+			// front of each number. A "--" before a base raised to a power waits, so "1--2^2" takes
+			// "-2" whole as the base and folds the sign of the result on the next pass.
 			_re_plus = new Regex(@"([-+/*^])\s*\+");
-			_re_minus = new Regex(@"\-\s*\-");
+			_re_minus = new Regex(@"\-\s*\-(?![\d\" + _dec + @"]*(?:[Ee]+[-+]*\d+)?\s*\^)");
 			// The lookbehind skips parentheses preceded by a letter or digit, so "(3)" becomes "3"
 			// but "f(3)" is kept for the method pattern.
 			_re_par = new Regex(@"(?<![A-Za-z0-9])\(\s*" + _num + @"\s*\)");
