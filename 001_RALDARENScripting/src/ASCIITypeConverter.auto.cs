@@ -98,6 +98,12 @@ namespace RALDAREN.Scripting
             { parameter = _FromLongToString(obj, is_array); } break;
           case ScriptParameterType.Short:
             { parameter = _FromShortToString(obj, is_array); } break;
+          case ScriptParameterType.UInt:
+            { parameter = _FromUIntToString(obj, is_array); } break;
+          case ScriptParameterType.ULong:
+            { parameter = _FromULongToString(obj, is_array); } break;
+          case ScriptParameterType.UShort:
+            { parameter = _FromUShortToString(obj, is_array); } break;
           case ScriptParameterType.String:
             { parameter = _FromStringToString(obj, is_array); } break;
           default:

@@ -81,38 +81,48 @@ namespace RALDAREN.Scripting
         private void _ProcessClient()
         {
             Socket s = _listener.AcceptSocket();
-            if(s.Connected)
+            try
             {
-                string sbuf;
-                byte[] buf;
-
-                NetworkStream stream = new NetworkStream(s);
-
-                // read the command which is a string of chars that ends with "\r\n"
-                buf = new byte[1];
-                sbuf = "";
-                do 
+                if(s.Connected)
                 {
-                    if (stream.Read(buf, 0, 1) == 0)
+                    string sbuf;
+                    byte[] buf;
+
+                    NetworkStream stream = new NetworkStream(s);
+
+                    // read the command which is a string of chars that ends with "\r\n"
+                    buf = new byte[1];
+                    sbuf = "";
+                    do 
                     {
-                        stream.Close();
-                        s.Close();
-                        return;
+                        if (stream.Read(buf, 0, 1) == 0)
+                        {
+                            stream.Close();
+                            s.Close();
+                            return;
+                        }
+                        sbuf += StringEncoding.GetString(buf, 0, 1);
                     }
-                    sbuf += StringEncoding.GetString(buf, 0, 1);
+                    while (!sbuf.EndsWith("\r\n"));
+
+                    // "ProcessCommand" returns a string, and here we finish this string with "\r\n" characters
+                    string sresp = CommandHandler.ProcessCommand(sbuf) + "\r\n";
+
+                    // return the response (note that we use a CRLF to terminate the string)
+                    byte[] resp_bytes = StringEncoding.GetBytes(sresp);
+                    stream.Write(resp_bytes, 0, resp_bytes.Length);
+
+                    stream.Close();
                 }
-                while (!sbuf.EndsWith("\r\n"));
-
-                // "ProcessCommand" returns a string, and here we finish this string with "\r\n" characters
-                string sresp = CommandHandler.ProcessCommand(sbuf) + "\r\n";
-
-                // return the response (note that we use a CRLF to terminate the string)
-                byte[] resp_bytes = StringEncoding.GetBytes(sresp);
-                stream.Write(resp_bytes, 0, resp_bytes.Length);
-
-                stream.Close();
             }
-            s.Close();
+            catch(Exception)
+            {
+                // A client that drops mid-command, or a handler that fails, ends only this client.
+            }
+            finally
+            {
+                s.Close();
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using RALDAREN.Scripting.Python;
 using Xunit;
@@ -158,6 +159,11 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal(2, tail.Count);
             Assert.Equal(3.5, ((PyFloat)tail[1]).ToDouble());
             Assert.Throws<PyException>(() => tuple[0, 1] = tail);
+            PyObject two = (PyObject)tuple[1];
+            long refs = Marshal.ReadIntPtr(two.Ptr).ToInt64();
+            PyTuple pair = python.CreatePyTuple(two, two);
+            Assert.Equal(refs + 2, Marshal.ReadIntPtr(two.Ptr).ToInt64());
+            pair.Dispose();
 
             PyList list = python.CreatePyList(python.CreatePyInt(3), python.CreatePyInt(1), python.CreatePyInt(2));
             Assert.Equal(3, ((PyInt)list[0]).ToInt32());
@@ -166,6 +172,8 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal(4, list.Add(python.CreatePyInt(5)));
             Assert.True(list.Contains(python.CreatePyInt(1)));
             Assert.False(list.Contains(python.CreatePyInt(7)));
+            list.Remove(python.CreatePyInt(7));
+            Assert.Equal(0, python.PyRun_SimpleString("pass"));
             list.Remove(python.CreatePyInt(3));
             Assert.Equal(new[] { 9, 1, 2, 5 }, Ints(list));
             list.Sort();
@@ -173,8 +181,14 @@ namespace RALDAREN.Scripting.Tests
             list.Reverse();
             list.RemoveAt(1);
             Assert.Equal(new[] { 9, 2, 1 }, Ints(list.ToTuple()));
+            Assert.Equal(3, list.Add(python.CreatePyInt(9)));
+            PyString spare = python.CreatePyString("spare");
+            Assert.Throws<PyAPIException>(() => list[10] = spare);
+            Assert.False(spare.IsNewRef);
+            PyTuple holder = python.CreatePyTuple(list);
             list.Clear();
             Assert.Equal(0, list.Count);
+            Assert.Equal(0, ((PyList)holder[0]).Count);
 
             PyDict dict = python.CreatePyDict();
             dict["a"] = python.CreatePyInt(1);

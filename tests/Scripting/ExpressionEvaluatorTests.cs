@@ -53,6 +53,9 @@ namespace RALDAREN.Scripting.Tests
             // A negative base after a minus keeps its sign until the power is taken.
             Assert.Equal(-3, evaluator.Evaluate("1-(-2)^2"));
             Assert.Equal(-3, evaluator.Evaluate("1 - neg^2"));
+
+            // Names match without regard to case.
+            Assert.Equal(10, evaluator.Evaluate("Gain + MAX(x, 6)"));
         }
 
         [Fact]

@@ -7,6 +7,18 @@ using Xunit;
 
 namespace RALDAREN.Scripting.Tests
 {
+    /// <summary>
+    /// A command handler that fails on one command.
+    /// </summary>
+    public class FailingHandler : IScriptCommandHandler
+    {
+        public string ProcessCommand(string command)
+        {
+            if (command.StartsWith("FAIL")) { throw new InvalidOperationException("broken"); }
+            return "done";
+        }
+    }
+
     public class TcpScriptingTests
     {
         #region Helpers
@@ -51,6 +63,18 @@ namespace RALDAREN.Scripting.Tests
             Assert.False(server.IsActive);
             TcpScriptClient late = new TcpScriptClient("127.0.0.1", port);
             Assert.Throws<SocketException>(() => late.Connect());
+        }
+
+        [Fact]
+        public void AFailingHandlerEndsOnlyItsOwnExchange()
+        {
+            TcpScriptServer server = new TcpScriptServer("127.0.0.1", 0, new FailingHandler());
+            Assert.True(server.Activate());
+            int port = server.LocalEndPoint.Port;
+
+            Assert.Null(Exchange(port, "FAIL"));
+            Assert.Equal("done", Exchange(port, "ID?"));
+            Assert.True(server.Deactivate());
         }
     }
 }

@@ -25,6 +25,9 @@ namespace RALDAREN.Scripting.Tests
 
         [Scriptable]
         public void Fail() { throw new InvalidOperationException("broken"); }
+
+        [Scriptable]
+        public uint[] Unsigned(uint[] values) { return values; }
         #endregion
     }
 
@@ -106,6 +109,7 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal("42", sum["retvals"]["retval"].InnerText);
 
             Assert.Equal("2,-4,6", Run(manager, Call("Calc.Double", "1, -2,3"))["retvals"]["retval"].InnerText);
+            Assert.Equal("1,4294967295", Run(manager, Call("Calc.Unsigned", "1,4294967295"))["retvals"]["retval"].InnerText);
 
             XmlElement stored = Run(manager, Call("Calc.Memory.Store", "kept"));
             Assert.Equal("0", Code(stored));

@@ -149,14 +149,14 @@ namespace RALDAREN.Scripting.Expression
 			for(int i=0; i<g.Captures.Count; i++)
 				args.Add(Convert.ToDouble(g.Captures[i].Value));
 
-			return _methods[method_name].DynamicInvoke((object[])args.ToArray(typeof(object))).ToString();
+			return _methods[_GetKey(_methods, method_name)].DynamicInvoke((object[])args.ToArray(typeof(object))).ToString();
 		}
 
 		private string _ReplaceVariable(Match m)
 		{
 			string var_name = m.Groups[1].Value;
 
-			return _variables[var_name].ToString();
+			return _variables[_GetKey(_variables, var_name)].ToString();
 		}
 
 		/// <summary>
@@ -182,6 +182,18 @@ namespace RALDAREN.Scripting.Expression
 			variables = variables.TrimEnd(new char[]{'|'});
 
 			return new Regex(@"\b(" + variables + @")\b", RegexOptions.IgnoreCase);
+		}
+
+		/// <summary>
+		/// Gives the key that a pattern matched without regard to case, the exact one first.
+		/// </summary>
+		private static string _GetKey(IDictionary dict, string name)
+		{
+			if(!dict.Contains(name))
+				foreach(string key in dict.Keys)
+					if(string.Compare(key, name, true, CultureInfo.InvariantCulture) == 0)
+						return key;
+			return name;
 		}
 
 		/// <summary>

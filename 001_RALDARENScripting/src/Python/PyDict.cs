@@ -45,7 +45,8 @@ namespace RALDAREN.Scripting.Python
 
         public void Remove(string key)
         {
-            ((RALDAREN.Scripting.Python._ApiInterfaces.IPyDictApi)Interpreter).PyDict_DelItemString(Ptr, key);
+            if (((RALDAREN.Scripting.Python._ApiInterfaces.IPyDictApi)Interpreter).PyDict_DelItemString(Ptr, key) == -1)
+                Interpreter.ThrowLastError();
         }
 
         public bool IsReadOnly
@@ -81,7 +82,8 @@ namespace RALDAREN.Scripting.Python
 
         public void Remove(object key)
         {
-            ((RALDAREN.Scripting.Python._ApiInterfaces.IPyDictApi)Interpreter).PyDict_DelItem(Ptr, (key as PyObject).Ptr);
+            if (((RALDAREN.Scripting.Python._ApiInterfaces.IPyDictApi)Interpreter).PyDict_DelItem(Ptr, (key as PyObject).Ptr) == -1)
+                Interpreter.ThrowLastError();
         }
 
         public bool Contains(object key)

@@ -71,9 +71,11 @@ namespace RALDAREN.Scripting.Python
             }
             set {
                 PyObject py_value = (value as PyObject);
-                if ((Interpreter as IPyListApi).PyList_SetItem(Ptr, index, py_value.Ptr) == 0)
-                { py_value.StealRef(); }
-                else { Interpreter.ThrowLastError(); }
+                // The list takes a reference even when it fails, so a borrowed value gets one first.
+                if (!py_value.IsNewRef) { Interpreter.Py_IncRef(py_value.Ptr); }
+                py_value.StealRef();
+                if ((Interpreter as IPyListApi).PyList_SetItem(Ptr, index, py_value.Ptr) != 0)
+                { Interpreter.ThrowLastError(); }
             }
         }
 
@@ -112,10 +114,16 @@ namespace RALDAREN.Scripting.Python
 
         public void Clear()
         {
-            // Simple as setting a pointer. Neat!
-            SetPtr((Interpreter as IPyListApi).PyList_New(0), true);
+            // Deleting the whole slice empties the list for every holder.
+            if ((Interpreter as IPyListApi).PyList_SetSlice(Ptr, 0, Count, IntPtr.Zero) != 0) { Interpreter.ThrowLastError(); }
         }
-        public int IndexOf(object value) { return (Interpreter as IPySequenceApi).PySequence_Index(Ptr, (value as PyObject).Ptr); }
+        public int IndexOf(object value)
+        {
+            int index = (Interpreter as IPySequenceApi).PySequence_Index(Ptr, (value as PyObject).Ptr);
+            // An absent item leaves a ValueError pending; taking it clears it.
+            if (index == -1) { Interpreter.GetLastError(); }
+            return index;
+        }
 
         /// <summary>
         /// Appends an item to the end of the list.
@@ -124,7 +132,7 @@ namespace RALDAREN.Scripting.Python
         public int Add(object value)
         {
             if ((Interpreter as IPyListApi).PyList_Append(Ptr, (value as PyObject).Ptr) == 0)
-            { return IndexOf(value); }
+            { return Count - 1; }
             else { Interpreter.ThrowLastError(); return -1; }
         }
 

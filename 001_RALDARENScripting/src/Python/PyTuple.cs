@@ -29,8 +29,10 @@ namespace RALDAREN.Scripting.Python
             }
             set {
                 PyObject py_value = (value as PyObject);
-                if ((Interpreter as IPyTupleApi).PyTuple_SetItem(Ptr, index, py_value.Ptr) == 0) { py_value.StealRef(); }
-                else { Interpreter.ThrowLastError(); }
+                // The tuple takes a reference even when it fails, so a borrowed value gets one first.
+                if (!py_value.IsNewRef) { Interpreter.Py_IncRef(py_value.Ptr); }
+                py_value.StealRef();
+                if ((Interpreter as IPyTupleApi).PyTuple_SetItem(Ptr, index, py_value.Ptr) != 0) { Interpreter.ThrowLastError(); }
             }
         }
 

@@ -65,11 +65,12 @@ namespace RALDAREN.Scripting.Python.Adithon2p6 {
         [DllImport(AdithonDll, EntryPoint = "PyObject_SetAttrString", CallingConvention = CallingConvention.Winapi)]
         public static extern int PyObject_SetAttrString(IntPtr o, IntPtr attr_name, IntPtr v);
         
-        [DllImport(AdithonDll, EntryPoint = "PyObject_DelAttr", CallingConvention =CallingConvention.Winapi)]
-        public static extern IntPtr PyObject_DelAttr(IntPtr o, IntPtr attr_name);
+        // The delete calls are macros that set no value, so they bind to the set calls.
+        [DllImport(AdithonDll, EntryPoint = "PyObject_SetAttr", CallingConvention =CallingConvention.Winapi)]
+        public static extern int PyObject_DelAttr(IntPtr o, IntPtr attr_name, IntPtr v);
         
-        [DllImport(AdithonDll, EntryPoint = "PyObject_DelAttrString", CallingConvention =CallingConvention.Winapi)]
-        public static extern int PyObject_DelAttrString(IntPtr o, IntPtr attr_name);
+        [DllImport(AdithonDll, EntryPoint = "PyObject_SetAttrString", CallingConvention =CallingConvention.Winapi)]
+        public static extern int PyObject_DelAttrString(IntPtr o, IntPtr attr_name, IntPtr v);
         
         [DllImport(AdithonDll, EntryPoint = "PyObject_Str", CallingConvention=CallingConvention.Winapi)]
         public static extern IntPtr PyObject_Str(IntPtr o);

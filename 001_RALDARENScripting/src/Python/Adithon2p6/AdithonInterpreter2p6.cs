@@ -490,7 +490,7 @@ namespace RALDAREN.Scripting.Python.Adithon2p6
         /// <returns>Returns an API interface object.</returns>
         internal override object GetApiInterface(Type apiType)
         {
-            return Convert.ChangeType(this, apiType);
+            return apiType.IsInstanceOfType(this) ? this : Convert.ChangeType(this, apiType);
         } 
 
         #endregion
@@ -576,15 +576,15 @@ namespace RALDAREN.Scripting.Python.Adithon2p6
             return retval;
         }
 
-        IntPtr IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
+        int IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
         {
-            return API.PyObject_DelAttr(o, attr_name);
+            return API.PyObject_DelAttr(o, attr_name, IntPtr.Zero);
         }
 
         int IPyObjectApi.PyObject_DelAttrString(IntPtr o, string attr_name)
         {
             IntPtr _attr_name = Marshal.StringToHGlobalAnsi(attr_name);
-            int retval = API.PyObject_DelAttrString(o, _attr_name);
+            int retval = API.PyObject_DelAttrString(o, _attr_name, IntPtr.Zero);
             Marshal.FreeHGlobal(_attr_name);
             return retval;
         }

@@ -195,7 +195,7 @@ namespace RALDAREN.Scripting.Python.Python2p4
         }
         internal override object GetApiInterface(Type apiType)
         {
-            return System.Convert.ChangeType(this, apiType);
+            return apiType.IsInstanceOfType(this) ? this : System.Convert.ChangeType(this, apiType);
         }
         #region Python API interfaces
         IntPtr _ApiInterfaces.IPyImportApi.PyImport_ImportModule(string name)
@@ -259,14 +259,14 @@ namespace RALDAREN.Scripting.Python.Python2p4
             Marshal.FreeHGlobal(ptr);
             return retval;
         }
-        IntPtr _ApiInterfaces.IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
+        int _ApiInterfaces.IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
         {
-            return PythonApi2p4.PyObject_DelAttr(o, attr_name);
+            return PythonApi2p4.PyObject_DelAttr(o, attr_name, IntPtr.Zero);
         }
         int _ApiInterfaces.IPyObjectApi.PyObject_DelAttrString(IntPtr o, string attr_name)
         {
             IntPtr ptr = Marshal.StringToHGlobalAnsi(attr_name);
-            int retval = PythonApi2p4.PyObject_DelAttrString(o, ptr);
+            int retval = PythonApi2p4.PyObject_DelAttrString(o, ptr, IntPtr.Zero);
             Marshal.FreeHGlobal(ptr);
             return retval;
         }
@@ -520,7 +520,6 @@ namespace RALDAREN.Scripting.Python.Python2p4
             if (!IntPtr.Zero.Equals(ptr))
             {
                 string retval = Marshal.PtrToStringAnsi(ptr);
-                Marshal.FreeCoTaskMem(ptr);
                 return retval;
             }
             else ThrowLastError();
@@ -532,7 +531,6 @@ namespace RALDAREN.Scripting.Python.Python2p4
             if (!IntPtr.Zero.Equals(ptr))
             {
                 string retval = Marshal.PtrToStringAnsi(ptr);
-                Marshal.FreeCoTaskMem(ptr);
                 return retval;
             }
             else ThrowLastError();

@@ -268,15 +268,15 @@ namespace RALDAREN.Scripting.Python.Python2p6
             return n;
         }
 
-        IntPtr IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
+        int IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
         {
-            return PythonApi2p6.PyObject_DelAttr(o, attr_name);
+            return PythonApi2p6.PyObject_DelAttr(o, attr_name, IntPtr.Zero);
         }
 
         int IPyObjectApi.PyObject_DelAttrString(IntPtr o, string attr_name)
         {
             IntPtr pAttr_name = Marshal.StringToHGlobalAnsi(attr_name);
-            int n = PythonApi2p6.PyObject_DelAttrString(o, pAttr_name);
+            int n = PythonApi2p6.PyObject_DelAttrString(o, pAttr_name, IntPtr.Zero);
             Marshal.FreeHGlobal(pAttr_name);
             return n;
         }
@@ -787,7 +787,7 @@ namespace RALDAREN.Scripting.Python.Python2p6
 
         internal override object GetApiInterface(Type apiType)
         {
-            return Convert.ChangeType(this, apiType);
+            return apiType.IsInstanceOfType(this) ? this : Convert.ChangeType(this, apiType);
         }
 
     }

@@ -14,7 +14,7 @@ namespace RALDAREN.Scripting.Python._ApiInterfaces
 
         int PyObject_SetAttrString(System.IntPtr o, string attr_name, System.IntPtr v);
 
-        System.IntPtr PyObject_DelAttr(System.IntPtr o, System.IntPtr attr_name);
+        int PyObject_DelAttr(System.IntPtr o, System.IntPtr attr_name);
 
         int PyObject_DelAttrString(System.IntPtr o, string attr_name);
 
