@@ -503,6 +503,7 @@ namespace DortaTor.Common
                 b._value[i] = Convert.ToUInt64(valueString.Substring(index - length, length), fromBase);
                 index -= elemLength;
             }
+            _Mask(b._value, b._mask);
 
             return (b);
         }
@@ -769,7 +770,7 @@ namespace DortaTor.Common
                 }
             }
 
-            for (; bitHigh > bitLow; bitHigh--, bitLow++) 
+            for (; bitHigh >= bitLow; bitHigh--, bitLow++) 
             {
                 reverse[indexHigh] |= ((source[indexLow] >> bitLow) & 1ul ) << bitHigh;
                 reverse[indexLow] |= ((source[indexHigh] >> bitHigh) & 1ul ) << bitLow;
@@ -1427,6 +1428,15 @@ namespace DortaTor.Common
         }
         object IConvertible.ToType(Type conversionType, IFormatProvider provider) 
         {
+            // ChangeType hands each type that it does not convert itself back to this method.
+            if (conversionType.IsInstanceOfType(this)) 
+            {
+                return (this);
+            }
+            if (Type.GetTypeCode(conversionType) == TypeCode.Object || conversionType.IsEnum) 
+            {
+                throw (new InvalidCastException(string.Format("BitVector cannot be cast to a {0}", conversionType)));
+            }
             return (Convert.ChangeType(this, conversionType, provider));
         }
         ushort IConvertible.ToUInt16(IFormatProvider provider) 

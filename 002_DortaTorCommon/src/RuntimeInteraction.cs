@@ -32,10 +32,13 @@ namespace DortaTor.Common
                 else 
                 {
                     RegistryKey v4Key = ndpKey.OpenSubKey(subKeyName);
-                    versions.Add(new Version((string)v4Key.GetValue(_KEY_VERSION)));
-
+                    // Keys such as "v4" and "CDF" hold no Version value of their own.
+                    if (null != v4Key.GetValue(_KEY_VERSION))
+                        versions.Add(new Version((string)v4Key.GetValue(_KEY_VERSION)));
+                    v4Key.Close();
                 }
             }
+            ndpKey.Close();
             return (versions.ToArray());
         }
 
@@ -73,8 +76,9 @@ namespace DortaTor.Common
 
             foreach (string subkeyName in ndpSubKeys) 
             {
-                Version v = new Version(subkeyName.TrimStart('v'));
-                if (v.Major == version.Major && v.Minor == version.Minor) 
+                // Names such as "v4" and "CDF" are no version of two parts or more.
+                Version v;
+                if (Version.TryParse(subkeyName.TrimStart('v'), out v) && v.Major == version.Major && v.Minor == version.Minor) 
                 {
                     RegistryKey vKey = ndpKey.OpenSubKey(subkeyName);
                     if ('1' == subkeyName[1]) 
@@ -84,7 +88,7 @@ namespace DortaTor.Common
                             return (_CheckServicePack(vKey, servicePack));
                         }
                     }
-                    else 
+                    else if (null != vKey.GetValue(_KEY_VERSION))
                     {
                         Version v4 = new Version((string)vKey.GetValue(_KEY_VERSION));
                         if (v4.CompareTo(version) >= 0) 

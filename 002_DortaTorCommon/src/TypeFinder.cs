@@ -50,9 +50,14 @@ namespace DortaTor.Common
         {
             string temp = Environment.CurrentDirectory;
             Environment.CurrentDirectory = _defaultDirectory;
-            Type t = Assembly.LoadFrom(assemblyFile).GetType(typeName);
-            Environment.CurrentDirectory = temp;
-            return (t);
+            try
+            {
+                return (Assembly.LoadFrom(assemblyFile).GetType(typeName));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = temp;
+            }
         }
         /// <summary>
         /// Returns a Type object from a fully qualified path to a file, a namespace, and a short type name.

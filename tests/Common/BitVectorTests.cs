@@ -24,6 +24,7 @@ namespace DortaTor.Common.Tests
             Assert.Equal(wide, BitVector.Parse(wide.ToString(2), 2));
 
             Assert.Equal("101", BitVector.Parse("101", 2).ToString(2));
+            Assert.Equal(new BitVector(2, 3ul), BitVector.Parse("FF", 16, 2));
             Assert.Throws<ArgumentException>(() => BitVector.Parse("12", 10));
             Assert.Throws<ArgumentException>(() => hex.ToString(8));
             Assert.Throws<FormatException>(() => BitVector.Parse("12", 2));
@@ -108,6 +109,7 @@ namespace DortaTor.Common.Tests
             Assert.Throws<InvalidCastException>(() => (int)new BitVector(33, 1ul));
             Assert.Throws<InvalidCastException>(() => (ulong)new BitVector(65, 1ul));
             Assert.Throws<InvalidCastException>(() => Convert.ToDateTime(new BitVector(8)));
+            Assert.Throws<InvalidCastException>(() => Convert.ChangeType(new BitVector(8), typeof(Guid)));
         }
 
         [Fact]
@@ -120,6 +122,7 @@ namespace DortaTor.Common.Tests
             Assert.Equal(new BitVector(70, v), new BitVector(72, bytes));
 
             Assert.Equal("0011", BitVector.Parse("1100", 2).Reverse().ToString(2));
+            Assert.Equal("10100", BitVector.Parse("00101", 2).Reverse().ToString(2));
             Assert.Equal(new BitVector(70, 1ul) << 69, new BitVector(70, 1ul).Reverse());
         }
 

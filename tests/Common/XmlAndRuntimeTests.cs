@@ -87,6 +87,8 @@ namespace DortaTor.Common.Tests
             using (RegistryKey ndp = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP"))
             {
                 ndp.CreateSubKey("v1.1.4322").Close();
+                ndp.CreateSubKey("v4").Close();
+                ndp.CreateSubKey("CDF").Close();
                 using (RegistryKey v2 = ndp.CreateSubKey("v2.0.50727"))
                 {
                     v2.SetValue("Version", "2.0.50727.4927");

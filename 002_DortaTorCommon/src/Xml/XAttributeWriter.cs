@@ -7,7 +7,7 @@ namespace DortaTor.Common.Xml {
 		public static void WriteAttribute<T>(XElement element, XName name, T value, T defaultValue, Converter<T, string> converter) {
 			// If value is non-default
 			// Write value.
-			if (! value.Equals(defaultValue) ) {
+			if (! object.Equals(value, defaultValue) ) {
 				element.SetAttributeValue(name, converter(value));
 			}
 		}
@@ -19,7 +19,7 @@ namespace DortaTor.Common.Xml {
 		public static void WriteString(XElement element, XName name, string value, string defaultValue) {
 			// If value is non-default
 			// Write value.
-			if (! value.Equals(defaultValue) ) {
+			if (! string.Equals(value, defaultValue) ) {
 				element.SetAttributeValue(name, value);
 			}
 		}
