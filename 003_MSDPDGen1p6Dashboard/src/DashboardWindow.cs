@@ -2235,11 +2235,13 @@ namespace MSDPDGen1p6Dashboard
 
         public void Program()
         {
-            // Two separate actions: a failure while programming the clock tree is shown but does
-            // not stop the board step, and a successful board step then replaces that error status
-            // with Ready.
+            // Two separate actions: a failure while programming the clock tree does not stop the
+            // board step, and it is shown again after a board step that did not fail itself.
             _HandleAction(_UpdateClockTree, "Programming MSDPD board...");
+            StatusCode clockStatus = Status;
+            string clockMessage = txtStatus.Text;
             _HandleAction(_ProgramMSDPD, "Programming MSDPD board...");
+            if (clockStatus == StatusCode.Error && Status != StatusCode.Error) { _SetStatus(clockStatus, clockMessage); }
         }
 
         #endregion
@@ -2342,9 +2344,10 @@ namespace MSDPDGen1p6Dashboard
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(SpiControllerAutomation));
-                    TextReader reader = new StreamReader(cfgFile);
-                    _automation = serializer.Deserialize(reader) as SpiControllerAutomation;
-                    reader.Close();
+                    using (TextReader reader = new StreamReader(cfgFile))
+                    {
+                        _automation = serializer.Deserialize(reader) as SpiControllerAutomation;
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -288,7 +288,7 @@ namespace MSDPDGen1p6Dashboard
                     }
                     else
                     {
-                        deviceCalElem = XElement.Parse(string.Format("<DeviceCal Parameter=\"{0}\" />", deviceCalablesFile));
+                        deviceCalElem = new XElement("DeviceCal", new XAttribute("Parameter", deviceCalablesFile));
                         devCfgSection.Add(deviceCalElem);
                     }
 
@@ -334,7 +334,7 @@ namespace MSDPDGen1p6Dashboard
                     }
                     else
                     {
-                        devCfgElem = XElement.Parse(string.Format("<DevCfg Parameter=\"{0}\" />", devCfgFile));
+                        devCfgElem = new XElement("DevCfg", new XAttribute("Parameter", devCfgFile));
                         spiCfgSection.Add(devCfgElem);
                     }
 
@@ -484,8 +484,14 @@ namespace MSDPDGen1p6Dashboard
                     macroFileElem
                     );
 
-                doc.WriteTo(macroWriter);
-                macroWriter.Close();
+                try
+                {
+                    doc.WriteTo(macroWriter);
+                }
+                finally
+                {
+                    macroWriter.Close();
+                }
             }
  
             public void StartRecording()

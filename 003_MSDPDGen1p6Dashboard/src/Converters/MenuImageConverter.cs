@@ -15,7 +15,8 @@ namespace MSDPDGen1p6Dashboard.Converters
         {
             BitmapSource imageSource = value as BitmapSource;
             Image image = new Image();
-            if (parameter == null)
+            // A command without an image has nothing to gray out.
+            if (parameter == null || imageSource == null)
             {
                 image.Source = imageSource;
             }

@@ -32,7 +32,7 @@ namespace MSDPDGen1p6Dashboard.Converters
             }
             catch
             {
-                return 0;
+                return System.Windows.DependencyProperty.UnsetValue;
             }
         }
     }
