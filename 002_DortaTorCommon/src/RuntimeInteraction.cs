@@ -33,8 +33,11 @@ namespace DortaTor.Common
                 {
                     RegistryKey v4Key = ndpKey.OpenSubKey(subKeyName);
                     // Keys such as "v4" and "CDF" hold no Version value of their own.
-                    if (null != v4Key.GetValue(_KEY_VERSION))
-                        versions.Add(new Version((string)v4Key.GetValue(_KEY_VERSION)));
+                    string v4Version = (string)v4Key.GetValue(_KEY_VERSION);
+                    if (null != v4Version) 
+                    {
+                        versions.Add(new Version(v4Version));
+                    }
                     v4Key.Close();
                 }
             }
@@ -76,7 +79,7 @@ namespace DortaTor.Common
 
             foreach (string subkeyName in ndpSubKeys) 
             {
-                // Names such as "v4" and "CDF" are no version of two parts or more.
+                // Names such as "v4" and "CDF" do not parse as a version and are passed over.
                 Version v;
                 if (Version.TryParse(subkeyName.TrimStart('v'), out v) && v.Major == version.Major && v.Minor == version.Minor) 
                 {

@@ -2241,7 +2241,10 @@ namespace MSDPDGen1p6Dashboard
             StatusCode clockStatus = Status;
             string clockMessage = txtStatus.Text;
             _HandleAction(_ProgramMSDPD, "Programming MSDPD board...");
-            if (clockStatus == StatusCode.Error && Status != StatusCode.Error) { _SetStatus(clockStatus, clockMessage); }
+            if (clockStatus == StatusCode.Error && Status != StatusCode.Error)
+            {
+                _SetStatus(clockStatus, clockMessage);
+            }
         }
 
         #endregion

@@ -159,6 +159,7 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal(2, tail.Count);
             Assert.Equal(3.5, ((PyFloat)tail[1]).ToDouble());
             Assert.Throws<PyException>(() => tuple[0, 1] = tail);
+            // A borrowed item placed in another tuple gets references of its own.
             PyObject two = (PyObject)tuple[1];
             long refs = Marshal.ReadIntPtr(two.Ptr).ToInt64();
             PyTuple pair = python.CreatePyTuple(two, two);
@@ -172,6 +173,7 @@ namespace RALDAREN.Scripting.Tests
             Assert.Equal(4, list.Add(python.CreatePyInt(5)));
             Assert.True(list.Contains(python.CreatePyInt(1)));
             Assert.False(list.Contains(python.CreatePyInt(7)));
+            // Removing an absent item leaves no Python error pending.
             list.Remove(python.CreatePyInt(7));
             Assert.Equal(0, python.PyRun_SimpleString("pass"));
             list.Remove(python.CreatePyInt(3));
@@ -182,9 +184,11 @@ namespace RALDAREN.Scripting.Tests
             list.RemoveAt(1);
             Assert.Equal(new[] { 9, 2, 1 }, Ints(list.ToTuple()));
             Assert.Equal(3, list.Add(python.CreatePyInt(9)));
+            // A failed set still takes the value's reference.
             PyString spare = python.CreatePyString("spare");
             Assert.Throws<PyAPIException>(() => list[10] = spare);
             Assert.False(spare.IsNewRef);
+            // Clear empties the list that other holders see too.
             PyTuple holder = python.CreatePyTuple(list);
             list.Clear();
             Assert.Equal(0, list.Count);
