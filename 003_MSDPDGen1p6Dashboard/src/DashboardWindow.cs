@@ -2416,10 +2416,10 @@ namespace MSDPDGen1p6Dashboard
 
         private void _LoadProfile()
         {
-            // Fills the ADC combo and selects the profile whose file name equals the name taken
-            // from the fixed path, or index 2 when none matches. ItemsSource must be set before
-            // selecting, and duplicate file names in profileList would make SingleOrDefault throw.
-            string fileName = Path.GetFileName(@"C:\ProgramData\DortaTor\SPIController\Cfgs\ADMSDPDGen1p6_AD9434spiengR03.cfg");
+            // Fills the ADC combo and selects the profile whose file name equals that of the
+            // automation's device configuration, or index 2 when none matches. ItemsSource must be set
+            // before selecting, and duplicate file names in profileList would make SingleOrDefault throw.
+            string fileName = Path.GetFileName(_automation.DeviceConfigurationFile);
 
             cmbAdcName.ItemsSource = profileList;
 

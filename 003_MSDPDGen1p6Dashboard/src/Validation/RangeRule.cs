@@ -74,6 +74,7 @@ namespace MSDPDGen1p6Dashboard.Validation
                 reader.MoveToNextAttribute();
                 _max = Parse(reader.ReadContentAsString(), null);
             }
+            reader.Skip();
         }
 
         void IXmlSerializable.WriteXml(XmlWriter writer)
