@@ -2417,8 +2417,9 @@ namespace MSDPDGen1p6Dashboard
         private void _LoadProfile()
         {
             // Fills the ADC combo and selects the profile whose file name equals that of the
-            // automation's device configuration, or index 2 when none matches. ItemsSource must be set
-            // before selecting, and duplicate file names in profileList would make SingleOrDefault throw.
+            // automation's device configuration, or index 2 when none matches. ItemsSource must be
+            // set before selecting, and duplicate file names in profileList would make
+            // SingleOrDefault throw.
             string fileName = Path.GetFileName(_automation.DeviceConfigurationFile);
 
             cmbAdcName.ItemsSource = profileList;
