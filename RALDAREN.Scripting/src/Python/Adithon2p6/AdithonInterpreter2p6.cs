@@ -47,8 +47,8 @@ namespace RALDAREN.Scripting.Python.Adithon2p6
                 if (value != null)
                 {
                     _home = Path.Combine(value.ToString(), "ADIthon26");
-                    Kernal32.LoadLibrary(Path.Combine(_home, "adithon26.dll"));
-                    Kernal32.LoadLibrary(Path.Combine(_home, "adipyarray26.dll"));
+                    Kernel32.LoadLibrary(Path.Combine(_home, "adithon26.dll"));
+                    Kernel32.LoadLibrary(Path.Combine(_home, "adipyarray26.dll"));
                     _version = API.Py_GetVersion();
                     _pyArrayVersion = API.PyArray_GetVersion();
                 }

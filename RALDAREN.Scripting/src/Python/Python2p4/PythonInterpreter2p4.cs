@@ -36,7 +36,7 @@ namespace RALDAREN.Scripting.Python.Python2p4
                     string file_name = Path.Combine(obj.ToString(), "python24.dll");
                     if (File.Exists(file_name))
                     {
-                        _ApiInterfaces.Kernal32.LoadLibrary(file_name);
+                        _ApiInterfaces.Kernel32.LoadLibrary(file_name);
                     }
                     _version = PythonApi2p4.Py_GetVersion();
                 }

@@ -29,7 +29,7 @@ namespace RALDAREN.Scripting.Python.Python2p6
 
                     if (System.IO.File.Exists(dll_name))
                     {
-                        RALDAREN.Scripting.Python._ApiInterfaces.Kernal32.LoadLibrary(dll_name);
+                        RALDAREN.Scripting.Python._ApiInterfaces.Kernel32.LoadLibrary(dll_name);
                     }
 
                     _version = PythonApi2p6.Py_GetVersion();
