@@ -146,7 +146,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (bool)XmlConvert.ToBoolean(strings[i]);
+            v[i] = XmlConvert.ToBoolean(strings[i]);
           }
 
           return v;
@@ -156,7 +156,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (bool)XmlConvert.ToBoolean(s);
+        return XmlConvert.ToBoolean(s);
       }
     }
     private object _FromStringToByte(string s, bool is_array)
@@ -173,7 +173,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (byte)XmlConvert.ToByte(strings[i]);
+            v[i] = XmlConvert.ToByte(strings[i]);
           }
 
           return v;
@@ -183,7 +183,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (byte)XmlConvert.ToByte(s);
+        return XmlConvert.ToByte(s);
       }
     }
     private object _FromStringToChar(string s, bool is_array)
@@ -200,7 +200,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (char)XmlConvert.ToChar(strings[i]);
+            v[i] = XmlConvert.ToChar(strings[i]);
           }
 
           return v;
@@ -210,7 +210,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (char)XmlConvert.ToChar(s);
+        return XmlConvert.ToChar(s);
       }
     }
     private object _FromStringToDouble(string s, bool is_array)
@@ -227,7 +227,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (double)XmlConvert.ToDouble(strings[i]);
+            v[i] = XmlConvert.ToDouble(strings[i]);
           }
 
           return v;
@@ -237,7 +237,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (double)XmlConvert.ToDouble(s);
+        return XmlConvert.ToDouble(s);
       }
     }
     private object _FromStringToFloat(string s, bool is_array)
@@ -254,7 +254,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (float)XmlConvert.ToSingle(strings[i]);
+            v[i] = XmlConvert.ToSingle(strings[i]);
           }
 
           return v;
@@ -264,7 +264,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (float)XmlConvert.ToSingle(s);
+        return XmlConvert.ToSingle(s);
       }
     }
     private object _FromStringToInt(string s, bool is_array)
@@ -281,7 +281,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (int)XmlConvert.ToInt32(strings[i]);
+            v[i] = XmlConvert.ToInt32(strings[i]);
           }
 
           return v;
@@ -291,7 +291,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (int)XmlConvert.ToInt32(s);
+        return XmlConvert.ToInt32(s);
       }
     }
     private object _FromStringToLong(string s, bool is_array)
@@ -308,7 +308,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (long)XmlConvert.ToInt64(strings[i]);
+            v[i] = XmlConvert.ToInt64(strings[i]);
           }
 
           return v;
@@ -318,7 +318,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (long)XmlConvert.ToInt64(s);
+        return XmlConvert.ToInt64(s);
       }
     }
     private object _FromStringToShort(string s, bool is_array)
@@ -336,7 +336,7 @@ namespace RALDAREN.Scripting
           for (int i = 0; i < v.Length; i++)
           {
             // Parse string value
-            v[i] = (short)XmlConvert.ToInt16(strings[i]);
+            v[i] = XmlConvert.ToInt16(strings[i]);
           }
 
           return v;
@@ -346,7 +346,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (short)XmlConvert.ToInt16(s);
+        return XmlConvert.ToInt16(s);
       }
     }
     private object _FromStringToUInt(string s, bool is_array)
@@ -363,7 +363,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (uint)XmlConvert.ToUInt32(strings[i]);
+            v[i] = XmlConvert.ToUInt32(strings[i]);
           }
 
           return v;
@@ -373,7 +373,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (uint)XmlConvert.ToUInt32(s);
+        return XmlConvert.ToUInt32(s);
       }
     }
     private object _FromStringToULong(string s, bool is_array)
@@ -390,7 +390,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (ulong)XmlConvert.ToUInt64(strings[i]);
+            v[i] = XmlConvert.ToUInt64(strings[i]);
           }
 
           return v;
@@ -400,7 +400,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (ulong)XmlConvert.ToUInt64(s);
+        return XmlConvert.ToUInt64(s);
       }
     }
     private object _FromStringToUShort(string s, bool is_array)
@@ -417,7 +417,7 @@ namespace RALDAREN.Scripting
           // Parse string values
           for (int i = 0; i < v.Length; i++)
           {
-            v[i] = (ushort)XmlConvert.ToUInt16(strings[i]);
+            v[i] = XmlConvert.ToUInt16(strings[i]);
           }
 
           return v;
@@ -427,7 +427,7 @@ namespace RALDAREN.Scripting
       }
       else
       {
-        return (ushort)XmlConvert.ToUInt16(s);
+        return XmlConvert.ToUInt16(s);
       }
     }
     private object _FromStringToString(string s, bool is_array)

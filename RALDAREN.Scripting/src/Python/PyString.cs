@@ -10,11 +10,11 @@ namespace RALDAREN.Scripting.Python {
     /// </summary>
     public class PyString : PyObject {
         internal PyString(PythonInterpreter interpreter, string value)
-            : base(interpreter, ((object) interpreter as IPyStringApi).PyString_FromString(value), true) {
+            : base(interpreter, (interpreter as IPyStringApi).PyString_FromString(value), true) {
         }
 
         internal PyString(PythonInterpreter interpreter, PyObject obj)
-            : base(interpreter, ((object) interpreter as IPyObjectApi).PyObject_Str(obj.Ptr), true) {
+            : base(interpreter, (interpreter as IPyObjectApi).PyObject_Str(obj.Ptr), true) {
         }
 
         internal PyString(PythonInterpreter interpreter, IntPtr ptr, bool new_ref)
@@ -22,7 +22,7 @@ namespace RALDAREN.Scripting.Python {
         }
         
         public override string ToString() {
-            return ((object) Interpreter as IPyStringApi).PyString_AsString(Ptr);
+            return (Interpreter as IPyStringApi).PyString_AsString(Ptr);
         }
     }
 }
