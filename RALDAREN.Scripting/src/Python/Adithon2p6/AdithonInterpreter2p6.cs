@@ -934,8 +934,7 @@ namespace RALDAREN.Scripting.Python.Adithon2p6
             }
             else
             {
-                string name = Marshal.PtrToStringAnsi(_name);
-                return name;
+                return Marshal.PtrToStringAnsi(_name);
             }
         }
 
@@ -950,8 +949,7 @@ namespace RALDAREN.Scripting.Python.Adithon2p6
             }
             else
             {
-                string filename = Marshal.PtrToStringAnsi(_filename);
-                return filename;
+                return Marshal.PtrToStringAnsi(_filename);
             }
         }
 

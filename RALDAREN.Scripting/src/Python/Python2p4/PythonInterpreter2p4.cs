@@ -519,8 +519,7 @@ namespace RALDAREN.Scripting.Python.Python2p4
             IntPtr ptr = PythonApi2p4.PyModule_GetName(module);
             if (!IntPtr.Zero.Equals(ptr))
             {
-                string retval = Marshal.PtrToStringAnsi(ptr);
-                return retval;
+                return Marshal.PtrToStringAnsi(ptr);
             }
             else ThrowLastError();
             return "";
@@ -530,8 +529,7 @@ namespace RALDAREN.Scripting.Python.Python2p4
             IntPtr ptr = PythonApi2p4.PyModule_GetFilename(module);
             if (!IntPtr.Zero.Equals(ptr))
             {
-                string retval = Marshal.PtrToStringAnsi(ptr);
-                return retval;
+                return Marshal.PtrToStringAnsi(ptr);
             }
             else ThrowLastError();
             return "";

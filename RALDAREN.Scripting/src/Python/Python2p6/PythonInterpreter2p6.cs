@@ -600,8 +600,7 @@ namespace RALDAREN.Scripting.Python.Python2p6
             IntPtr pName = PythonApi2p6.PyModule_GetName(module);
             if (!IntPtr.Zero.Equals(pName))
             {
-                string name = Marshal.PtrToStringAnsi(pName);
-                return name;
+                return Marshal.PtrToStringAnsi(pName);
             }
             else
             {
@@ -615,8 +614,7 @@ namespace RALDAREN.Scripting.Python.Python2p6
             IntPtr pFileName = PythonApi2p6.PyModule_GetFilename(module);
             if (!IntPtr.Zero.Equals(pFileName))
             {
-                string fileName = Marshal.PtrToStringAnsi(pFileName);
-                return fileName;
+                return Marshal.PtrToStringAnsi(pFileName);
             }
             else
             {
