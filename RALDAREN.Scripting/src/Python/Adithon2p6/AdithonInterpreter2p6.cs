@@ -502,10 +502,10 @@ namespace RALDAREN.Scripting.Python.Adithon2p6
         IntPtr IPyImportApi.PyImport_ImportModule(string name)
         {
             IntPtr _name = Marshal.StringToHGlobalAnsi(name);
-            IntPtr module_name = API.PyImport_ImportModule(_name);
+            IntPtr module = API.PyImport_ImportModule(_name);
             Marshal.FreeHGlobal(_name);
 
-            return module_name;
+            return module;
         }
 
         IntPtr IPyImportApi.PyImport_ImportModuleEx(IntPtr name, IntPtr globals, IntPtr locals, IntPtr fromlist)

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace RALDAREN.Scripting.Python.Python2p6
 {
-    #region PythonApi2p6 ...
+    #region PythonInterpreter2p6
     internal class PythonInterpreter2p6 : PythonInterpreter,
         IPyImportApi, IPyObjectApi, IPySequenceApi,
         IPyIntApi, IPyFloatApi, IPyStringApi, IPyTupleApi, IPyListApi, IPyDictApi, IPyMethodApi,
@@ -90,9 +90,9 @@ namespace RALDAREN.Scripting.Python.Python2p6
 
         public override int PyRun_SimpleString(string command)
         {
-            IntPtr p1 = Marshal.StringToHGlobalAnsi(command);
-            int n = PythonApi2p6.PyRun_SimpleString(p1);
-            Marshal.FreeHGlobal(p1);
+            IntPtr pCommand = Marshal.StringToHGlobalAnsi(command);
+            int n = PythonApi2p6.PyRun_SimpleString(pCommand);
+            Marshal.FreeHGlobal(pCommand);
             return n;
         }
         #endregion
@@ -192,10 +192,10 @@ namespace RALDAREN.Scripting.Python.Python2p6
         //==========================================================
         IntPtr IPyImportApi.PyImport_ImportModule(string name)
         {
-            IntPtr p1 = Marshal.StringToHGlobalAnsi(name);
-            IntPtr p2 = PythonApi2p6.PyImport_ImportModule(p1);
-            Marshal.FreeHGlobal(p1);
-            return p2;
+            IntPtr pName = Marshal.StringToHGlobalAnsi(name);
+            IntPtr pModule = PythonApi2p6.PyImport_ImportModule(pName);
+            Marshal.FreeHGlobal(pName);
+            return pModule;
         }
 
         IntPtr IPyImportApi.PyImport_ImportModuleEx(IntPtr name, IntPtr globals, IntPtr locals, IntPtr fromlist)
@@ -386,10 +386,10 @@ namespace RALDAREN.Scripting.Python.Python2p6
         #region STRING TYPE API.
         IntPtr IPyStringApi.PyString_FromString(string v)
         {
-            IntPtr p1 = Marshal.StringToHGlobalAnsi(v);
-            IntPtr p2 = PythonApi2p6.PyString_FromString(p1);
-            Marshal.FreeHGlobal(p1);
-            return p2;
+            IntPtr pValue = Marshal.StringToHGlobalAnsi(v);
+            IntPtr pString = PythonApi2p6.PyString_FromString(pValue);
+            Marshal.FreeHGlobal(pValue);
+            return pString;
         }
 
         string IPyStringApi.PyString_AsString(IntPtr str)
@@ -546,9 +546,9 @@ namespace RALDAREN.Scripting.Python.Python2p6
         IntPtr IPyDictApi.PyDict_GetItemString(IntPtr p, string key)
         {
             IntPtr pKey = Marshal.StringToHGlobalAnsi(key);
-            IntPtr p1 = PythonApi2p6.PyDict_GetItemString(p, pKey);
+            IntPtr pItem = PythonApi2p6.PyDict_GetItemString(p, pKey);
             Marshal.FreeHGlobal(pKey);
-            return p1;
+            return pItem;
         }
 
         IntPtr IPyDictApi.PyDict_Items(IntPtr p)
