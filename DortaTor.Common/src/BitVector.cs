@@ -167,9 +167,9 @@ namespace DortaTor.Common
         /// <param name="value">An array of bytes containing the value.</param>
         public BitVector(int bitLength, params byte[] value) : this(bitLength) 
         {
-            Array.Resize(ref value, _value.Length * _BYTE_BIT_LENGTH);
+            Array.Resize(ref value, _value.Length * _ELEM_BYTE_LENGTH);
             
-            for (int i = 0, index = 0; i < _value.Length; i++, index += _BYTE_BIT_LENGTH) 
+            for (int i = 0, index = 0; i < _value.Length; i++, index += _ELEM_BYTE_LENGTH) 
             {
                 _value[i] = (BitConverter.ToUInt64(value, index) & _mask[i]);
             }
@@ -420,10 +420,10 @@ namespace DortaTor.Common
         {
             byte[] buf = new byte[(int)Math.Ceiling(_bitLength / (double)_BYTE_BIT_LENGTH)];
 
-            for (int i = 0, index = 0; i < _value.Length; i++, index += _BYTE_BIT_LENGTH)
+            for (int i = 0, index = 0; i < _value.Length; i++, index += _ELEM_BYTE_LENGTH)
             {
                 byte[] temp = BitConverter.GetBytes(_value[i]);
-                Array.Copy(temp, 0, buf, index, Math.Min(buf.Length - index, _BYTE_BIT_LENGTH));
+                Array.Copy(temp, 0, buf, index, Math.Min(buf.Length - index, _ELEM_BYTE_LENGTH));
             }
 
             return (buf);
