@@ -47,7 +47,7 @@ namespace DortaTor.Common.BitFields {
         }
 
         private ICollection<KeyValuePair<BitVector.Section, IValueField<BitVector>>> Collection {
-            get { return (ICollection<KeyValuePair<BitVector.Section, IValueField<BitVector>>>) _dictionary; }
+            get { return _dictionary; }
         }
 
         public bool ContainsValue (IValueField<BitVector> value) {
@@ -178,7 +178,7 @@ namespace DortaTor.Common.BitFields {
         #region IEnumerable<KeyValuePair<BitVector.Section,IValueField<BitVector>>> Members
 
         public IEnumerator<KeyValuePair<BitVector.Section, IValueField<BitVector>>> GetEnumerator () {
-            return (IEnumerator<KeyValuePair<BitVector.Section, IValueField<BitVector>>>) Dictionary.GetEnumerator();
+            return Dictionary.GetEnumerator();
         }
 
         #endregion
@@ -186,7 +186,7 @@ namespace DortaTor.Common.BitFields {
         #region IEnumerable Members
 
         IEnumerator IEnumerable.GetEnumerator () {
-            return (IEnumerator) Dictionary.GetEnumerator();
+            return Dictionary.GetEnumerator();
         }
 
         #endregion
