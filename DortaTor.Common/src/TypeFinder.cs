@@ -32,11 +32,11 @@ namespace DortaTor.Common
             List<Type> types = new List<Type>();
             Type[] allTypes = assembly.GetTypes();
             
-            foreach (Type temp in allTypes) 
+            foreach (Type type in allTypes) 
             {
-                if (baseType.IsAssignableFrom(temp) && !temp.IsAbstract) 
+                if (baseType.IsAssignableFrom(type) && !type.IsAbstract) 
                 {
-                    types.Add(temp);
+                    types.Add(type);
                 }
             }
 
@@ -48,7 +48,7 @@ namespace DortaTor.Common
         /// </summary>
         public static Type GetType(string assemblyFile, string typeName) 
         {
-            string temp = Environment.CurrentDirectory;
+            string previousDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = _defaultDirectory;
             try
             {
@@ -56,7 +56,7 @@ namespace DortaTor.Common
             }
             finally
             {
-                Environment.CurrentDirectory = temp;
+                Environment.CurrentDirectory = previousDirectory;
             }
         }
         /// <summary>
