@@ -12,8 +12,7 @@ namespace MSDPDGen1p6Dashboard.Converters
             {
                 double valueToFormat = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 double power = Math.Truncate(System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture));
-                double formattedValue = valueToFormat * Math.Pow(10, power);
-                return formattedValue;
+                return valueToFormat * Math.Pow(10, power);
             }
             catch
             {
@@ -27,8 +26,7 @@ namespace MSDPDGen1p6Dashboard.Converters
             {
                 double formattedValue = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 double power = Math.Truncate(System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture));
-                double valueToFormat = formattedValue / Math.Pow(10, power);
-                return valueToFormat;
+                return formattedValue / Math.Pow(10, power);
             }
             catch
             {
