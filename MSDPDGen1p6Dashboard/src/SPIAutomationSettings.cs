@@ -75,7 +75,7 @@ namespace MSDPDGen1p6Dashboard
 			}
 			set
 			{
-				this.chkAutoUpdateUI.IsChecked = new bool?(value);
+				this.chkAutoUpdateUI.IsChecked = value;
 			}
 		}
 
