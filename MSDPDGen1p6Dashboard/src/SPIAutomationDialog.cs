@@ -65,10 +65,10 @@ namespace MSDPDGen1p6Dashboard
         {
             try
             {
-                int address = Convert.ToInt32(this.txtAddress.Text, 0x10);
+                int address = Convert.ToInt32(this.txtAddress.Text, 16);
                 int length = Convert.ToInt32(this.txtLength.Text);
                 BitVector value = this._automation.Read(address, length);
-                this.txtReadData.Text = value.ToString(0x10);
+                this.txtReadData.Text = value.ToString(16);
                 this.txtStatus.Text = "Ready";
             }
             catch (Exception exception)
@@ -94,9 +94,9 @@ namespace MSDPDGen1p6Dashboard
         {
             try
             {
-                int address = Convert.ToInt32(this.txtAddress.Text, 0x10);
+                int address = Convert.ToInt32(this.txtAddress.Text, 16);
                 int length = Convert.ToInt32(this.txtLength.Text);
-                BitVector value = BitVector.Parse(this.txtWriteData.Text, 0x10, length);
+                BitVector value = BitVector.Parse(this.txtWriteData.Text, 16, length);
                 this._automation.Write(address, value);
                 this.txtStatus.Text = "Ready";
             }
