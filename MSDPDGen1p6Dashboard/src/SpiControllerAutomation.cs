@@ -187,8 +187,8 @@ namespace MSDPDGen1p6Dashboard
 
         public void Write(int address, BitVector data)
         {
-            string[] tempArray = Array.ConvertAll<byte, String>(data.ToBytes(), Convert.ToString);
-            string dataString = String.Join(", ", tempArray);
+            string[] byteStrings = Array.ConvertAll<byte, String>(data.ToBytes(), Convert.ToString);
+            string dataString = String.Join(", ", byteStrings);
 
             _ProcessCommand("Control.SPIWrite", address, dataString, data.Length);
 
@@ -203,8 +203,8 @@ namespace MSDPDGen1p6Dashboard
         public BitVector Read(int address, int bitLength)
         {
             string response = _ProcessCommand("Control.SPIRead", address, bitLength);
-            string[] tempArray = response.Split(new char[] { ',' });
-            byte[] resultBytes = Array.ConvertAll<string, byte>(tempArray, Convert.ToByte);
+            string[] byteStrings = response.Split(new char[] { ',' });
+            byte[] resultBytes = Array.ConvertAll<string, byte>(byteStrings, Convert.ToByte);
             return new BitVector(bitLength, resultBytes);
         }
 
