@@ -1173,8 +1173,8 @@ namespace MSDPDGen1p6Dashboard
             // R moves up 8 bits and N up 2 bits into their register words. Example: 30.72 input
             // with a 61.44 clock halves R from 4 to 2, written as 512; N 1 is written as 4. The
             // halving is integer division.
-            Rcounter = (int)(Rcounter * 256);
-            Ncounter = (int)(Ncounter * 4);
+            Rcounter = Rcounter * 256;
+            Ncounter = Ncounter * 4;
 
             // Load ADF4002_1 registers.
             _automation.Write(770, new BitVector(24, 148));
@@ -1224,10 +1224,10 @@ namespace MSDPDGen1p6Dashboard
         }
 
         // Shift by 2 bits.
-        Rcounter = (int)(Rcounter * 4);
+        Rcounter = Rcounter * 4;
 
         // Shift by 8 bits.
-        Ncounter = (int)(Ncounter * 256);
+        Ncounter = Ncounter * 256;
 
         // Load ADF4002_2 registers.
         _automation.Write(1026, new BitVector(24, 2064532));
@@ -1291,7 +1291,7 @@ namespace MSDPDGen1p6Dashboard
                 // Busy here, so the update triggered by the RFBandCenter setter returns without
                 // overwriting the snapped target.
                 int usbSign = _AD9122_UseLowerImage ? 1 : -1;
-                ADF4150_TxPLLFrequency = Math.Round(fPFDMhz * ((double)Ncounter + ((double)Fnumlo / (double)Fmodlo)) / (double)prescaler, 6, MidpointRounding.AwayFromZero);
+                ADF4150_TxPLLFrequency = Math.Round(fPFDMhz * (Ncounter + ((double)Fnumlo / Fmodlo)) / prescaler, 6, MidpointRounding.AwayFromZero);
                 RFBandCenter = Math.Round(ADF4150_TxPLLFrequency - usbSign * AD9122_TxIFFrequency, 6, MidpointRounding.AwayFromZero);
                 if (TxEqualsRx == true)
                 {
@@ -1373,7 +1373,7 @@ namespace MSDPDGen1p6Dashboard
                     // center); that text change fires an update, which returns at once while the
                     // status is Busy.
                     int usbSign = _AD9230_UseLowerSideband ? 1 : -1;
-                    _ADF4350_RxPLLFrequency = Math.Round(fPFDMhz * ((double)Ncounter + ((double)Fnumlo / (double)Fmodlo)) / (double)prescaler, 6, MidpointRounding.AwayFromZero);
+                    _ADF4350_RxPLLFrequency = Math.Round(fPFDMhz * (Ncounter + ((double)Fnumlo / Fmodlo)) / prescaler, 6, MidpointRounding.AwayFromZero);
                     AD9230_RxIFFrequency = Math.Round(usbSign * (_ADF4350_RxPLLFrequency - RFBandCenter), 6, MidpointRounding.AwayFromZero);
                 }
 
@@ -1613,7 +1613,7 @@ namespace MSDPDGen1p6Dashboard
             int q = iq % 4;
 
             int d = ((iq % 2) != 0) ? 0 : 1;
-            double nco_frequency2 = nco_step * (double)iq / 2;
+            double nco_frequency2 = nco_step * iq / 2;
             if (imageSign == true && nco_frequency2 != 0)
             {
                 nco_frequency2 = (4 * nco_step) - nco_frequency2;
