@@ -2424,14 +2424,14 @@ namespace MSDPDGen1p6Dashboard
 
             cmbAdcName.ItemsSource = profileList;
 
-            MsDpdProfile groupOne = (from profile in profileList
-                                     where profile.CfgName.Equals(fileName)
-                                     select profile).SingleOrDefault();
+            MsDpdProfile matchingProfile = (from profile in profileList
+                                            where profile.CfgName.Equals(fileName)
+                                            select profile).SingleOrDefault();
 
 
-            if (groupOne != null)
+            if (matchingProfile != null)
             {
-                cmbAdcName.SelectedItem = groupOne;
+                cmbAdcName.SelectedItem = matchingProfile;
             }
             else
             {
