@@ -1452,23 +1452,21 @@ namespace MSDPDGen1p6Dashboard
             // Example: VCO 2000 with an ADC rate of 250 gives a ratio of 4.
             double vcoFreq = _AD9516_VCOFrequency / 2;
 
-            int mNonBypass = 0;
-            int mBypass = 0;
-            int IBypass = 0;
+            int adcM = 0;
+            int adcN = 0;
+            int adcBypass = 0;
             int adcDiv = (int)(vcoFreq / _AD9516_ADCSampleRate);
-            // Outputs land in argument order: bypass in IBypass, M in mNonBypass and N in mBypass
-            // for the ADC; the DAC and DPG calls follow the same order.
-            _CalculateMNBypassValues(out IBypass, out mNonBypass, out mBypass, adcDiv);
-            int mBypass1 = 0;
-            int mNonBypass1 = 0;
-            int mBypass1N = 0;
+            _CalculateMNBypassValues(out adcBypass, out adcM, out adcN, adcDiv);
+            int dacBypass = 0;
+            int dacM = 0;
+            int dacN = 0;
             int dacDiv = (int)(vcoFreq / _AD9516_DACSampleRate);
-            _CalculateMNBypassValues(out mBypass1, out mNonBypass1, out mBypass1N, dacDiv);
-            int mBypass4 = 0;
-            int mNonBypass4 = 0;
-            int mBypass4N = 0;
+            _CalculateMNBypassValues(out dacBypass, out dacM, out dacN, dacDiv);
+            int dpgBypass = 0;
+            int dpgM = 0;
+            int dpgN = 0;
             int dpgDiv = (int)(vcoFreq / _AD9516_DPGClockOut);
-            _CalculateMNBypassValues(out mBypass4, out mNonBypass4, out mBypass4N, dpgDiv);
+            _CalculateMNBypassValues(out dpgBypass, out dpgM, out dpgN, dpgDiv);
 
             // Clock input and network divider are split into low and high bytes for their register
             // pairs; both values fit in one byte, so the high bytes are 0.
@@ -1481,14 +1479,14 @@ namespace MSDPDGen1p6Dashboard
             // M moves to the upper nibble (×16) and N stays in the low nibble of the same byte;
             // the ADC and DAC bypass flags go to bit 7 (×128), while the DPG bypass goes to ×16
             // and is combined with 0x20.
-            mNonBypass *= 16;
-            IBypass *= 128;
+            adcM *= 16;
+            adcBypass *= 128;
 
-            mNonBypass1 *= 16;
-            mBypass1 *= 128;
+            dacM *= 16;
+            dacBypass *= 128;
 
-            mNonBypass4 *= 16;
-            mBypass4 *= 16;
+            dpgM *= 16;
+            dpgBypass *= 16;
 
             // Interrupt configuration
             _automation.Write(0x500, new BitVector(8, 0x99));
@@ -1532,15 +1530,15 @@ namespace MSDPDGen1p6Dashboard
             // Output dividers
             _automation.Write(0x690, new BitVector(8, 0x33));
             _automation.Write(0x691, new BitVector(8, 0x00));
-            _automation.Write(0x693, new BitVector(8, mNonBypass | mBypass));     // ADC
-            _automation.Write(0x694, new BitVector(8, IBypass));
+            _automation.Write(0x693, new BitVector(8, adcM | adcN));  // ADC
+            _automation.Write(0x694, new BitVector(8, adcBypass));
             _automation.Write(0x695, new BitVector(8, 0x00));
-            _automation.Write(0x696, new BitVector(8, mNonBypass1 | mBypass1N));  // DAC
-            _automation.Write(0x697, new BitVector(8, mBypass1));
+            _automation.Write(0x696, new BitVector(8, dacM | dacN));  // DAC
+            _automation.Write(0x697, new BitVector(8, dacBypass));
             _automation.Write(0x698, new BitVector(8, 0x00));
-            _automation.Write(0x699, new BitVector(8, mNonBypass4 | mBypass4N));  // DPG
+            _automation.Write(0x699, new BitVector(8, dpgM | dpgN));  // DPG
             _automation.Write(0x69B, new BitVector(8, 0x00));
-            _automation.Write(0x69C, new BitVector(8, mBypass4 | 0x20));
+            _automation.Write(0x69C, new BitVector(8, dpgBypass | 0x20));
             _automation.Write(0x6E0, new BitVector(8, 0x00));
             _automation.Write(0x6E1, new BitVector(8, 0x02));
 
@@ -1554,10 +1552,10 @@ namespace MSDPDGen1p6Dashboard
         private void _QueryAD9516Locked()
         {
             //Read PLL1 lock detect
-            BitVector resp2 = _automation.Read(0x51F, 8);
+            BitVector lockDetect = _automation.Read(0x51F, 8);
             // Bit 0 of register 0x51F, read once right after the AD9516 writes, sets the lock
             // indicator.
-            _AD9516_Locked = (bool)resp2[0];
+            _AD9516_Locked = (bool)lockDetect[0];
         }
         #endregion
         #region AD5611 Methods
